@@ -25,7 +25,7 @@ namespace Example
                 if (resultado != 0)
                     return 1;
                 Console.WriteLine("BuscarFechaServidor: " + crpla.BuscarFechaServidor());
-                resultado = crpla.EjecutarSQL(new object[] { "SELECT * FROM NM_EMPLE WHERE COD_EMPL = ?", 42 }, out salida, out error);
+                resultado = crpla.EjecutarSQL(new object[] { "SELECT * FROM EMPLEADOS WHERE CODIGO = ?", 42 }, out salida, out error);
                 Console.WriteLine("EjecutarSQL: " + resultado + " " + Texto(salida) + " " + error);
                 int registros;
                 object parametros = new object[] { 1, "A" };
