@@ -71,14 +71,12 @@ namespace KNmCrplaBD
                 else
                     return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The server may already have applied the delta, so it is not sent again: the
+                // session is reopened for the next call and the timeout is raised.
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                    return DBNull.Value;
-                else
-                    return result;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -297,11 +295,10 @@ namespace KNmCrplaBD
             // login data saved by the last ProgramLogin call. Both must have run once before any
             // retry, or the retry connects and logs in with null values.
             Set_Appserver(g_valueA, g_valueB);
-            // A login result of 1 is treated as failure and raised with the service's error text.
-            // Any other value, including the 0 that ProgramLogin returns when the login itself
-            // hits a communication error or timeout, counts as success, so the retry that follows
-            // runs against that channel.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A login result of 1 is treated as failure and raised with the service's error text,
+            // and so is the 0 that ProgramLogin returns with 0 in p_data_out when the login itself
+            // hits a communication error or timeout. Any other result counts as success.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
 
@@ -352,8 +349,10 @@ namespace KNmCrplaBD
 
             KactusDiscovery.ServiceWrapper<KNmCrplaBD.ServiceReference.IKNmCrplaWCF> ServiceWrapper;
             ServiceWrapper = new KactusDiscovery.ServiceWrapper<KNmCrplaBD.ServiceReference.IKNmCrplaWCF>(valueA, valueB);
-            // Each call replaces the channel with a new one and does not close the previous one.
-            // Every reconnect made through InicializaServer goes through this line.
+            // Each call replaces the channel with a new one and aborts the previous one, which on
+            // a reconnect made through InicializaServer is already broken.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = ServiceWrapper.Channel;
           
 
@@ -556,16 +555,12 @@ namespace KNmCrplaBD
                 pDataOUT = intemp;
                 return ret;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The server may already have run the statement, so it is not sent again: the
+                // session is reopened for the next call and the timeout is raised.
                 InicializaServer();
-                object[] thisArrayIN = (object[])pDataIN;
-                object[] intemp;
-
-
-                int ret = com.EjecutarSQL(thisArrayIN, out intemp, out pStError);
-                pDataOUT = intemp;
-                return ret;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

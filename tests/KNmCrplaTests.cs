@@ -115,14 +115,20 @@ namespace KNmCrplaBD.Tests
         public void TrasCaerElServidor_SeReconectaYVuelveAIniciarSesion()
         {
             Login("ana");
-            Reiniciar();
-            Assert.Equal(0, crpla.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
-            Assert.Equal(new object[] { "ana", null, "SELECT 1" }, salida);
-
-            Reiniciar();
             int registros;
+            int errores;
             object parametros = 1;
             object propietario = null;
+            // Bajo Mono la caída del servidor llega como TimeoutException: la sentencia y el delta
+            // no se reenvían, porque el servidor pudo haberlos aplicado, pero la sesión se reabre.
+            Reiniciar();
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => crpla.EjecutarSQL(new object[] { "UPDATE T" }, out salida, out error)).Message);
+            Assert.Equal(0, crpla.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
+            Assert.Equal(new object[] { "ana", null, "SELECT 1" }, salida);
+            Reiniciar();
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => crpla.AS_ApplyUpdates("dsp", new object[] { 7 }, 0, out errores, ref propietario)).Message);
+
+            Reiniciar();
             Assert.Equal(new object[] { "dsp", "sql", 1 }, crpla.AS_GetRecords("dsp", -1, out registros, 0, "sql", ref parametros, ref propietario));
 
             Reiniciar();
