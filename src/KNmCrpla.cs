@@ -1,5 +1,4 @@
 using System;
-using System.Runtime;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KactusDiscovery;
@@ -19,7 +18,7 @@ namespace KNmCrplaBD
     public interface IKNmCrpla
     {
         void Set_Appserver(string valueA, string valueB);
-        int  ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
+        int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
         void ActualizarSalidas(string pStCodProg);
@@ -290,7 +289,7 @@ namespace KNmCrplaBD
         private string g_valueB;
 
         private void InicializaServer()
-        {           
+        {
             // Reconnecting reuses the endpoint values saved by the last Set_Appserver call and the
             // login data saved by the last ProgramLogin call. Both must have run once before any
             // retry, or the retry connects and logs in with null values.
@@ -347,15 +346,12 @@ namespace KNmCrplaBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            KactusDiscovery.ServiceWrapper<KNmCrplaBD.ServiceReference.IKNmCrplaWCF> ServiceWrapper;
-            ServiceWrapper = new KactusDiscovery.ServiceWrapper<KNmCrplaBD.ServiceReference.IKNmCrplaWCF>(valueA, valueB);
+            ServiceWrapper<IKNmCrplaWCF> wrapper = new ServiceWrapper<IKNmCrplaWCF>(valueA, valueB);
             // Each call replaces the channel with a new one and aborts the previous one, which on
             // a reconnect made through InicializaServer is already broken.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = ServiceWrapper.Channel;
-          
-
+            com = wrapper.Channel;
         }
 
         public int Generic(object pDataIN, out object pDataOUT)
