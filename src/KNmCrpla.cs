@@ -103,7 +103,7 @@ namespace KNmCrplaBD
 
             // The contract takes object[], so only an existing array is passed through unchanged.
             // Any other value is wrapped into a one-element array.
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 arrayParams = (object[])Params;
             }
@@ -310,9 +310,8 @@ namespace KNmCrplaBD
                 // same data after a dropped connection. It is stored even when the cast or the
                 // call then fails.
                 g_data_in = p_data_in;
-                object[] thisArray = (object[])p_data_in;
                 object[] intemp;
-                int ret = com.ProgramLogin(thisArray, out intemp, out p_txtError);
+                int ret = com.ProgramLogin((object[])p_data_in, out intemp, out p_txtError);
                 p_data_out = intemp;
                 return ret;
             }
@@ -450,9 +449,8 @@ namespace KNmCrplaBD
             {
                 // The cast sits inside the try block, so a non-array argument comes back as a
                 // COMException naming InvalidCastException.
-                object[] thisArray = (object[])pArrPrograma;
                 object[] intemp;
-                com.BuscarPathProgramaArreglo(thisArray, pStParams, pStTipUsua, pStCodUsua, out intemp);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out intemp);
                 pDataOUT = intemp;
             }
             catch (FaultException e)
@@ -477,9 +475,7 @@ namespace KNmCrplaBD
         {
             try
             {
-                object[] thisArrayIN = (object[])pDataIN;
-                int ret = com.GenerarRMT(thisArrayIN);
-                return ret;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -503,8 +499,7 @@ namespace KNmCrplaBD
         {
             try
             {
-                object[] thisArrayIN = (object[])pDataIN;
-                com.AsignaEmpresa(thisArrayIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -528,11 +523,8 @@ namespace KNmCrplaBD
         {
             try
             {
-                object[] thisArrayIN = (object[])pDataIN;
                 object[] intemp;
-
-
-                int ret = com.EjecutarSQL(thisArrayIN, out intemp, out pStError);
+                int ret = com.EjecutarSQL((object[])pDataIN, out intemp, out pStError);
                 pDataOUT = intemp;
                 return ret;
             }
@@ -543,11 +535,8 @@ namespace KNmCrplaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] thisArrayIN = (object[])pDataIN;
                 object[] intemp;
-
-
-                int ret = com.EjecutarSQL(thisArrayIN, out intemp, out pStError);
+                int ret = com.EjecutarSQL((object[])pDataIN, out intemp, out pStError);
                 pDataOUT = intemp;
                 return ret;
             }
